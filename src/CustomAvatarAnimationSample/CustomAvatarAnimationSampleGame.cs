@@ -629,7 +629,7 @@ namespace CustomAvatarAnimationSample
 
         #region Guide
         bool DisplaySignInNotification = false;
-        int signInCount = 0;
+        int signInCount = 120;
         #endregion
 
         #region Threading
@@ -3354,7 +3354,7 @@ namespace CustomAvatarAnimationSample
                 if (DisplaySignInNotification)
                 {
                     // Each notification stays up while the count is positive and then resets it to
-                    // 120, so a later one shows for about two seconds at 60 frames per second.
+                    // 120, so every one shows for about two seconds at 60 frames per second.
                     signInCount--;
                     if (signInCount > 0)
                     {
@@ -3623,9 +3623,6 @@ namespace CustomAvatarAnimationSample
                         SecondPlayerAvatar = new AvatarDescription(signedInGamer.Avatar.Description);
                         Archer2.Renderer = new AvatarRenderer(SecondPlayerAvatar);
                         Change2pAvatar = false;
-                        // The loop stops after the second player's match. If that gamer comes
-                        // before player one in the list, player one falls back to a random avatar.
-                        break;
                     }
                 }
             }
