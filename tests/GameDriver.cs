@@ -137,16 +137,35 @@ namespace Tests
         {
             Press(Keys.Enter);
             Assert.Equal("Game", State);
-            Assert.True(WaitForTurn());
+            WaitForTurn(true);
         }
 
         /// <summary>
-        /// Turn input is taken once the camera has settled and the landing view is over.
+        /// From the intro to the menu, then two players: Start on pad two joins.
         /// </summary>
-        public bool WaitForTurn()
+        public void ToTwoPlayerMatch()
+        {
+            ToMenu();
+            Press(Buttons.DPadDown);
+            Press(Buttons.A);
+            Assert.True((bool)this["find2Player"]);
+            Press(PlayerIndex.Two, Buttons.Start);
+            Assert.True(Until(() => State == "Game", 200));
+        }
+
+        /// <summary>
+        /// Turn input is taken once the camera has settled and the landing view is over; a turn
+        /// counts here once the camera has come back to the shooter.
+        /// </summary>
+        public void WaitForTurn(bool settled = false)
         {
             object camera = this["Camera"];
-            return Until(() => (bool)Call(camera, "Stationary") && (int)Get(camera, "CameraCount") > 25 && !Paused, 1000);
+            Func<Vector2> shooter = () => (Vector2)Get((bool)this["FirstPlayerTurn"] ? Archer1 : Archer2, "StartPos") - new Vector2(640, 400);
+            Assert.True(Until(() => (bool)Call(camera, "Stationary") && (int)Get(camera, "CameraCount") > 25 && !Paused
+                && Vector2.Distance(shooter(), (Vector2)Get(camera, "DesiredPosition")) < 0.01f, 1000), "the turn never came");
+            // The cursor is on the screen and the anchor in the world, so precise aim waits until
+            // the camera has stopped drifting, to within what a float holds far out on the field.
+            Assert.True(!settled || Until(() => Vector2.Distance((Vector2)Get(camera, "Position"), (Vector2)Get(camera, "DesiredPosition")) < 0.1f, 1000));
         }
 
         public bool Paused { get { return (bool)this["Paused"]; } }
@@ -178,9 +197,7 @@ namespace Tests
         /// </summary>
         public void Shoot(PlayerIndex pad, float angle, float power)
         {
-            Assert.True(WaitForTurn());
-            object camera = this["Camera"];
-            Until(() => Vector2.Distance((Vector2)Get(camera, "Position"), (Vector2)Get(camera, "DesiredPosition")) < 0.01f, 1000);
+            WaitForTurn(true);
             Press(pad, Buttons.A);
             Aim(pad, angle, power);
             Press(pad, Buttons.A);
