@@ -137,7 +137,7 @@ namespace Tests
         {
             Press(Keys.Enter);
             Assert.Equal("Game", State);
-            WaitForTurn(true);
+            WaitForTurn(true, true);
         }
 
         /// <summary>
@@ -154,15 +154,15 @@ namespace Tests
         }
 
         /// <summary>
-        /// Turn input is taken once the camera has settled and the landing view is over; a turn
-        /// counts here once the camera has come back to the shooter.
+        /// Waits for the player's turn: turn input is taken once the camera has settled and the
+        /// landing view is over, and here only once the camera has come back to the shooter.
         /// </summary>
-        public void WaitForTurn(bool settled = false)
+        public void WaitForTurn(bool firstPlayer = true, bool settled = false)
         {
             object camera = this["Camera"];
-            Func<Vector2> shooter = () => (Vector2)Get((bool)this["FirstPlayerTurn"] ? Archer1 : Archer2, "StartPos") - new Vector2(640, 400);
-            Assert.True(Until(() => (bool)Call(camera, "Stationary") && (int)Get(camera, "CameraCount") > 25 && !Paused
-                && Vector2.Distance(shooter(), (Vector2)Get(camera, "DesiredPosition")) < 0.01f, 1000), "the turn never came");
+            Vector2 start = (Vector2)Get(firstPlayer ? Archer1 : Archer2, "StartPos") - new Vector2(640, 400);
+            Assert.True(Until(() => (bool)this["FirstPlayerTurn"] == firstPlayer && (bool)Call(camera, "Stationary") && (int)Get(camera, "CameraCount") > 25
+                && !Paused && Vector2.Distance(start, (Vector2)Get(camera, "DesiredPosition")) < 0.01f, 3000), "the turn never came");
             // The cursor is on the screen and the anchor in the world, so precise aim waits until
             // the camera has stopped drifting, to within what a float holds far out on the field.
             Assert.True(!settled || Until(() => Vector2.Distance((Vector2)Get(camera, "Position"), (Vector2)Get(camera, "DesiredPosition")) < 0.1f, 1000));
@@ -197,7 +197,7 @@ namespace Tests
         /// </summary>
         public void Shoot(PlayerIndex pad, float angle, float power)
         {
-            WaitForTurn(true);
+            WaitForTurn(pad == PlayerIndex.One, true);
             Press(pad, Buttons.A);
             Aim(pad, angle, power);
             Press(pad, Buttons.A);
@@ -206,34 +206,45 @@ namespace Tests
         }
 
         /// <summary>
-        /// The power that lands a shot from the archer at the given angle on the other archer,
-        /// found by flying the game's own Arrow.
+        /// Player one's aim that hits player two, found by flying the game's own Arrow: at each
+        /// angle near 45 degrees up the power that brings the arrow down at the target, keeping
+        /// the angle whose last point in the air comes closest to the ground row, so that the
+        /// arrow passes through the target's middle.
         /// </summary>
-        public float PowerToHit(object shooter, object target, float angle)
+        public Vector2 AimToHit()
         {
-            float low = 0, high = 350;
-            float goal = ((Vector2)Get(target, "DesiredPos")).X;
-            bool rightward = goal > ((Vector2)Get(shooter, "StartPos")).X;
-            for (int i = 0; i < 40; ++i)
+            float goal = ((Vector2)Get(Archer2, "DesiredPos")).X;
+            Vector2 best = Vector2.Zero;
+            float bestGap = float.MaxValue;
+            for (float degrees = 35; degrees <= 55; degrees += 0.5f)
             {
-                float power = (low + high) / 2;
-                bool beyond = (LastPointBeforeLanding(shooter, angle, power).X > goal) == rightward;
-                if (beyond)
+                float angle = -MathHelper.ToRadians(degrees);
+                float low = 0, high = 350;
+                for (int i = 0; i < 30; ++i)
                 {
-                    high = power;
+                    float power = (low + high) / 2;
+                    if (LastPointBeforeLanding(angle, power).X > goal)
+                    {
+                        high = power;
+                    }
+                    else
+                    {
+                        low = power;
+                    }
                 }
-                else
+                Vector2 last = LastPointBeforeLanding(angle, low);
+                if (Math.Abs(last.X - goal) < 5 && 3850 - last.Y < bestGap)
                 {
-                    low = power;
+                    bestGap = 3850 - last.Y;
+                    best = new Vector2(angle, low);
                 }
             }
-            return (low + high) / 2;
+            return best;
         }
 
-        public Vector2 LastPointBeforeLanding(object shooter, float angle, float power)
+        Vector2 LastPointBeforeLanding(float angle, float power)
         {
-            Type arrowType = Arrow.GetType();
-            object arrow = Activator.CreateInstance(arrowType, Get(shooter, "StartPos"), angle, power);
+            object arrow = Activator.CreateInstance(Arrow.GetType(), Get(Archer1, "StartPos"), angle, power);
             Call(arrow, "Fire");
             Vector2 last = (Vector2)Get(arrow, "Position");
             for (int i = 0; i < 5000 && ((Vector2)Get(arrow, "Position")).Y <= 3850; ++i)

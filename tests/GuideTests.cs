@@ -8,14 +8,18 @@ namespace Tests
 {
     public class GuideTests
     {
+        /// <summary>
+        /// In a two-player match, so that no AI can end it first, both players shoot all five
+        /// arrows; on player one's next turn the out-of-arrows screen shows.
+        /// </summary>
         static void RunOutOfArrows(GameDriver play)
         {
-            play.ToMatch();
             Assert.Equal(5, GameDriver.Get(play.Archer1, "NumArrows"));
             Assert.Equal(5, GameDriver.Get(play.Archer2, "NumArrows"));
             for (int i = 0; i < 5; ++i)
             {
                 play.Shoot(PlayerIndex.One, 0, 0);
+                play.Shoot(PlayerIndex.Two, 0, 0);
             }
             Assert.True(play.Until(() => play.Paused, 3000));
             Assert.Equal("HowToPlay", play["currentPauseState"].ToString());
@@ -25,6 +29,7 @@ namespace Tests
         public void OutOfArrowsInTrialXWithoutALiveProfileShowsTheSignInNoticeAndPane()
         {
             GameDriver play = new GameDriver();
+            play.ToTwoPlayerMatch();
             RunOutOfArrows(play);
 
             play.Press(Buttons.X);
@@ -67,7 +72,7 @@ namespace Tests
         public void YSendsAMessageWithALiveProfileAndEachSentMessageGivesTwoArrowsAtMostTenTimes()
         {
             GameDriver play = new GameDriver();
-            play.ToMatch();
+            play.ToTwoPlayerMatch();
             play.Press(Buttons.B);
             play.Press(Buttons.Y);
             Assert.True((bool)play["DisplaySignInNotification"]);

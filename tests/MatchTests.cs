@@ -59,9 +59,9 @@ namespace Tests
         {
             GameDriver play = new GameDriver();
             play.ToMatch();
-            float power = play.PowerToHit(play.Archer1, play.Archer2, UpRight);
+            Vector2 aim = play.AimToHit();
 
-            play.Shoot(PlayerIndex.One, UpRight, power);
+            play.Shoot(PlayerIndex.One, aim.X, aim.Y);
             Assert.Equal("die", Animation(play.Archer2));
             Assert.Equal("laugh", Animation(play.Archer1));
             Assert.Empty((IList)play["ArrowsInGroundv2"]);
@@ -70,7 +70,7 @@ namespace Tests
             Assert.True(play.Until(() => Rings(play.Archer2) == 2, 100));
             Assert.True(play.Until(() => Animation(play.Archer2) == "inGame", 200));
 
-            WinAgainstTheAI(play, power, 2);
+            WinAgainstTheAI(play, aim, 2);
 
             play.Press(Buttons.A);
             Assert.Equal("Menu", play.State);
@@ -82,7 +82,7 @@ namespace Tests
         {
             GameDriver play = new GameDriver();
             play.ToMatch();
-            WinAgainstTheAI(play, play.PowerToHit(play.Archer1, play.Archer2, UpRight), 3);
+            WinAgainstTheAI(play, play.AimToHit(), 3);
 
             play.Press(Buttons.X);
 
@@ -92,11 +92,11 @@ namespace Tests
             Assert.Equal(5, GameDriver.Get(play.Archer1, "NumArrows"));
         }
 
-        static void WinAgainstTheAI(GameDriver play, float power, int hits)
+        static void WinAgainstTheAI(GameDriver play, Vector2 aim, int hits)
         {
             for (int i = 0; i < hits; ++i)
             {
-                play.Shoot(PlayerIndex.One, UpRight, power);
+                play.Shoot(PlayerIndex.One, aim.X, aim.Y);
             }
             Assert.Equal("Celebrate", Animation(play.Archer1));
             Assert.Equal("sad", Animation(play.Archer2));
@@ -173,7 +173,7 @@ namespace Tests
         public void TheTutorialHintsRunForFourRoundsAndNotFromTheFifth()
         {
             GameDriver play = new GameDriver();
-            play.ToMatch();
+            play.ToTwoPlayerMatch();
             object tutorial = play["ActiveTutorial"];
 
             for (int round = 1; round <= 4; ++round)
@@ -188,8 +188,7 @@ namespace Tests
                 Assert.Equal("Fire", GameDriver.Get(tutorial, "State").ToString());
                 play.Press(Buttons.A);
                 Assert.Equal(round, GameDriver.Get(tutorial, "TimesRun"));
-                Assert.True(play.Until(() => !(bool)play["FirstPlayerTurn"], 1000));
-                Assert.True(play.Until(() => (bool)play["FirstPlayerTurn"], 2000));
+                play.Shoot(PlayerIndex.Two, 0, 0);
             }
 
             play.WaitForTurn();

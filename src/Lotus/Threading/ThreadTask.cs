@@ -12,28 +12,28 @@ namespace Lotus.Threading
     /// </summary>
     public class ThreadTask
     {
-        public ThreadTaskDelegate Task;
-        public TaskFinishedDelegate Finished;
-        public int TaskId;
+        ThreadTaskDelegate task;
+        TaskFinishedDelegate finished;
+        int taskId;
 
         public ThreadTask(ThreadTaskDelegate task)
         {
-            Task = task;
+            this.task = task;
         }
 
         public ThreadTask(ThreadTaskDelegate task, TaskFinishedDelegate finished, int taskId)
         {
-            Task = task;
-            Finished = finished;
-            TaskId = taskId;
+            this.task = task;
+            this.finished = finished;
+            this.taskId = taskId;
         }
 
         public void Run()
         {
-            Task();
-            if (Finished != null)
+            task();
+            if (finished != null)
             {
-                Finished(TaskId);
+                finished(taskId);
             }
         }
     }
