@@ -192,7 +192,7 @@ namespace Tests
         }
 
         /// <summary>
-        /// Player one's whole turn: A sets the anchor, the stick aims, A fires; then the arrow
+        /// A player's whole turn: A sets the anchor, the stick aims, A fires; then the arrow
         /// flies until it lands or hits.
         /// </summary>
         public void Shoot(PlayerIndex pad, float angle, float power)
