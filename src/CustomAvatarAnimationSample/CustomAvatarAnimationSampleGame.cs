@@ -3009,8 +3009,8 @@ namespace CustomAvatarAnimationSample
                         switch (MenuSelectedArrowIndex)
                         {
                             case 0:
-                                ChangeToGameMode();
                                 TwoPlayer = false;
+                                ChangeToGameMode();
                                 break;
                             case 1:
                                     // Choosing two player toggles waiting for Start on another
@@ -3050,9 +3050,9 @@ namespace CustomAvatarAnimationSample
                                     {
                                         SecondPlayerAvatar = AvatarDescription.CreateRandom();
                                     }
+                                    TwoPlayer = true;
                                     ChangeToGameMode();
                                     find2Player = false;
-                                    TwoPlayer = true;
                                 }
                                 // The loop stops at the first pad with Start held, even if it is
                                 // player one's, so a later pad is not seen that frame.
