@@ -1762,7 +1762,6 @@ namespace CustomAvatarAnimationSample
                 {
                     if (!FirstPlayerTurn)
                     {                         
-                            Archer2.NumArrows--;
                             HitGround.Play();
                             Archer2.ActiveAnimation = RunningAnimation.laugh;
                             Archer1.ActiveAnimation = RunningAnimation.die;
@@ -1884,6 +1883,14 @@ namespace CustomAvatarAnimationSample
             GameEnded = false;
             Player1Arrow.InUse = false;
             Vector2 PlayerPosition = new Vector2(300, ScreenTileSize.Y - 150);
+            // The renderers of the last match hold graphics resources, so they are released first.
+            if (Archer1 != null)
+            {
+                Archer1.Renderer.Dispose();
+                Archer1.BubbleRenderer.Dispose();
+                Archer2.Renderer.Dispose();
+                Archer2.BubbleRenderer.Dispose();
+            }
             // Player one stands at (300, 3850) and fires from (450, 3600). Player two stands 4000
             // to 8999 further right and fires from 150 toward player one.
             Archer1 = new Archer(true, PlayerPosition, new Vector2(PlayerPosition.X + 150, 3600), new Vector3(-1.5f, MathHelper.Pi, -1.7f), FirstPlayerAvatar);
@@ -3613,6 +3620,7 @@ namespace CustomAvatarAnimationSample
                 if (signedInGamer.PlayerIndex == firstPlayerIndex)
                 {
                     FirstPlayerAvatar = new AvatarDescription(signedInGamer.Avatar.Description);
+                    Archer1.Renderer.Dispose();
                     Archer1.Renderer = new AvatarRenderer(FirstPlayerAvatar);
                     Change1pAvatar = false;
                 }
@@ -3621,6 +3629,7 @@ namespace CustomAvatarAnimationSample
                     if (signedInGamer.PlayerIndex == secondPlayerIndex)
                     {
                         SecondPlayerAvatar = new AvatarDescription(signedInGamer.Avatar.Description);
+                        Archer2.Renderer.Dispose();
                         Archer2.Renderer = new AvatarRenderer(SecondPlayerAvatar);
                         Change2pAvatar = false;
                     }
@@ -3630,11 +3639,13 @@ namespace CustomAvatarAnimationSample
             if (Change1pAvatar)
             {
                 FirstPlayerAvatar = AvatarDescription.CreateRandom();
+                Archer1.Renderer.Dispose();
                 Archer1.Renderer = new AvatarRenderer(FirstPlayerAvatar,true);
             }
             if (TwoPlayer && Change2pAvatar)
             {
                 SecondPlayerAvatar = AvatarDescription.CreateRandom();
+                Archer2.Renderer.Dispose();
                 Archer2.Renderer = new AvatarRenderer(SecondPlayerAvatar,true);
             }
         }

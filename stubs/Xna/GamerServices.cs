@@ -97,7 +97,7 @@ namespace Microsoft.Xna.Framework.GamerServices
         public AvatarMouth Mouth { get; set; }
     }
 
-    public class AvatarRenderer
+    public class AvatarRenderer : IDisposable
     {
         public const int BoneCount = 71;
 
@@ -123,6 +123,13 @@ namespace Microsoft.Xna.Framework.GamerServices
         public Matrix Projection { get; set; }
 
         public void Draw(IList<Matrix> bones, AvatarExpression expression)
+        {
+        }
+
+        /// <summary>
+        /// The stand-in draws nothing, so it holds nothing to release.
+        /// </summary>
+        public void Dispose()
         {
         }
     }
