@@ -633,7 +633,7 @@ namespace CustomAvatarAnimationSample
         #endregion
 
         #region Threading
-        Lotus.Threading.ManagedThread IntroThread = new ManagedThread(3);
+        ManagedThread IntroThread = new ManagedThread(3);
         #endregion
 
 
@@ -699,7 +699,7 @@ namespace CustomAvatarAnimationSample
                         DesiredRotation = (Rand.Next(175) + 50) / 1000f;
                     // The target tilt flips sign each time it is reached, to a size of 0.05–0.224,
                     // and the step is a hundredth of the swing and decays each frame.
-                    desiredInterval = (float)Math.Abs(Rotation - DesiredRotation) / 100f;
+                    desiredInterval = Math.Abs(Rotation - DesiredRotation) / 100f;
                 }
                 desiredInterval *= .985f;
                 interval = MathHelper.Lerp(interval, desiredInterval, .01f);
@@ -1473,7 +1473,7 @@ namespace CustomAvatarAnimationSample
             
             if (!Explosion.done)
             {
-                spriteBatch.Draw(Explosion.Sprite, Explosion.destinationRect, new Rectangle?(Explosion.sourceRect), Color.White);
+                spriteBatch.Draw(Explosion.Sprite, Explosion.destinationRect, Explosion.sourceRect, Color.White);
             }
         }
 
@@ -2357,7 +2357,7 @@ namespace CustomAvatarAnimationSample
             if (!DieReverse)
             {
                 Die.Update(gameTime.ElapsedGameTime,false);
-                if (Die.CurrentPosition == ((CustomAvatarAnimationData)Die).Length)
+                if (Die.CurrentPosition == Die.Length)
                 {
                     DieReverse = true;
                     // Ten keyframes are stepped back here to undo the ten stepped forward when the
@@ -2389,7 +2389,7 @@ namespace CustomAvatarAnimationSample
 
             Arch.Renderer.View = view;
             Arch.Renderer.Projection = projection;
-            Arch.Renderer.Draw((IList<Matrix>)Arch.BoneTransforms, new AvatarExpression());
+            Arch.Renderer.Draw(Arch.BoneTransforms, new AvatarExpression());
 
             for(int i = 0; i < Arch.StuckArrowOffsets.Count;++i)
             {
@@ -2401,7 +2401,7 @@ namespace CustomAvatarAnimationSample
         {
             Arch.BubbleRenderer.View = view;
             Arch.BubbleRenderer.Projection = projection;
-            Arch.BubbleRenderer.Draw((IList<Matrix>)Arch.BoneTransforms, new AvatarExpression());
+            Arch.BubbleRenderer.Draw(Arch.BoneTransforms, new AvatarExpression());
         }
 
         void UpdateGameCamera()
@@ -2644,7 +2644,7 @@ namespace CustomAvatarAnimationSample
             BubbleRotation = (float)Math.Atan2(NormPos.X, -NormPos.Y) + MathHelper.Pi;
             // Bubble scale is distance divided by 4000, clamped to 0.1–1. A gap of 2000 gives 0.5,
             // and the avatar inside is drawn at half that.
-            BubbleScale = MathHelper.Clamp(((float)Math.Abs(Vector2.Distance(Player1Arrow.Position, Arch.DesiredPos))) / 4000f,.1f,1f); 
+            BubbleScale = MathHelper.Clamp(Math.Abs(Vector2.Distance(Player1Arrow.Position, Arch.DesiredPos)) / 4000f,.1f,1f); 
 
             Arch.UpdateBubble(BubblePosition + AvatarInBubbleOffset * BubbleScale , Camera.Position, BubbleScale/2);
         }
@@ -2652,7 +2652,7 @@ namespace CustomAvatarAnimationSample
         {
             Vector2 NormPos = Vector2.Normalize(Player1Arrow.Position - Arch.DesiredPos);
             BubbleRotation2 = (float)Math.Atan2(NormPos.X, -NormPos.Y) + MathHelper.Pi;
-            BubbleScale2 = MathHelper.Clamp(((float)Math.Abs(Vector2.Distance(Player1Arrow.Position, Arch.DesiredPos))) / 4000f, .1f, 1f);
+            BubbleScale2 = MathHelper.Clamp(Math.Abs(Vector2.Distance(Player1Arrow.Position, Arch.DesiredPos)) / 4000f, .1f, 1f);
 
             Arch.UpdateBubble(BubblePosition2 + AvatarInBubbleOffset * BubbleScale2, Camera.Position, BubbleScale2/2);
         }
@@ -2747,7 +2747,7 @@ namespace CustomAvatarAnimationSample
             // landing 4500 from the AI, the ratio is 1 + 1500/6000 = 1.25, so 125 becomes 156
             // after truncation. DistanceToPlayer is never zero because the archers start at least
             // 4000 apart.
-            float DifferenceRatio = 1 + (float)(DistanceToPlayer - DistanceToShot) / (float)DistanceToPlayer;
+            float DifferenceRatio = 1 + (DistanceToPlayer - DistanceToShot) / DistanceToPlayer;
             AIFirePower *= DifferenceRatio;
             AIFirePower = (int)(AIFirePower);
 

@@ -27,16 +27,16 @@ namespace Avatar_Jetpack.GameScreens.MenuScreens
 
             // Any of the three up inputs moves the selection, and all of them are checked on every
             // frame.
-            if (CustomAvatarAnimationSampleGame.CheckInput(Microsoft.Xna.Framework.Input.Buttons.LeftThumbstickUp) ||
-                CustomAvatarAnimationSampleGame.CheckInput(Microsoft.Xna.Framework.Input.Buttons.RightThumbstickUp) ||
-                CustomAvatarAnimationSampleGame.CheckInput(Microsoft.Xna.Framework.Input.Buttons.DPadUp))
+            if (CustomAvatarAnimationSampleGame.CheckInput(Buttons.LeftThumbstickUp) ||
+                CustomAvatarAnimationSampleGame.CheckInput(Buttons.RightThumbstickUp) ||
+                CustomAvatarAnimationSampleGame.CheckInput(Buttons.DPadUp))
                 {
                     this.BoxManager.NextBox();
             }
 
-            if (CustomAvatarAnimationSampleGame.CheckInput(Microsoft.Xna.Framework.Input.Buttons.LeftThumbstickDown) ||
-                CustomAvatarAnimationSampleGame.CheckInput(Microsoft.Xna.Framework.Input.Buttons.RightThumbstickDown) ||
-                CustomAvatarAnimationSampleGame.CheckInput(Microsoft.Xna.Framework.Input.Buttons.DPadDown))
+            if (CustomAvatarAnimationSampleGame.CheckInput(Buttons.LeftThumbstickDown) ||
+                CustomAvatarAnimationSampleGame.CheckInput(Buttons.RightThumbstickDown) ||
+                CustomAvatarAnimationSampleGame.CheckInput(Buttons.DPadDown))
             {
                 BoxManager.PreviousBox();
             }
