@@ -393,7 +393,7 @@ namespace CustomAvatarAnimationSample
                 BubbleRenderer = new AvatarRenderer(Description, true);
                 
                 //Initialize
-                int BoneNum = 71;
+                int BoneNum = AvatarRenderer.BoneCount;
                 BoneWorldSpace = new List<Matrix>();
                 BoneTransforms = new List<Matrix>();
                 NumArrows = 5;
@@ -425,7 +425,7 @@ namespace CustomAvatarAnimationSample
             {
                 // The pose lists are rebuilt with fresh identities before each aim, so leftover
                 // bone data from the last animation is cleared.
-                int BoneNum = 71;
+                int BoneNum = AvatarRenderer.BoneCount;
                 BoneWorldSpace = new List<Matrix>();
                 BoneTransforms = new List<Matrix>();
                 for (int i = 0; i < BoneNum; ++i)
@@ -1925,7 +1925,7 @@ namespace CustomAvatarAnimationSample
             Vector2 PointA = FirstPointPosition - Camera.Position;
 
             float Portion = ArrowPower / 10.0f;
-            float Angle = ArrowAngle + 3.1415926f;
+            float Angle = ArrowAngle + MathHelper.Pi;
             // This draws ten segments spaced a tenth of the power apart, shrinking from scale 1 to
             // 0.1. The text is placed at the full power length.
             Vector2 DirectionVector = new Vector2((float)Math.Cos(Angle), (float)Math.Sin(Angle));
