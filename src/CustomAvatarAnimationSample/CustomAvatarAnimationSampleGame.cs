@@ -161,7 +161,7 @@ namespace CustomAvatarAnimationSample
             public Vector2 Offset;
             public float Speed;
             public float Rotation;
-            public Matrix Word;
+            public Matrix World;
             public bool InUse = false;
             private Vector2 Velocity;
             private float AirDrag = 0.999f;
@@ -169,7 +169,7 @@ namespace CustomAvatarAnimationSample
 
             public Arrow(Matrix matrix)
             {
-                Word = matrix;
+                World = matrix;
             }
             public Arrow(Vector2 Pos, float rotation, float Power)
             {
@@ -218,7 +218,7 @@ namespace CustomAvatarAnimationSample
                     UpdateRotation(Vector2.Normalize(Velocity));
                     // PositionV3 must be set by the caller before Update. The game sets it from
                     // Position each frame just before calling Update.
-                    Word = Matrix.CreateScale(.01f) * Matrix.CreateRotationY(-Rotation) * Matrix.CreateWorld(PositionV3, Vector3.Forward, Vector3.Up);
+                    World = Matrix.CreateScale(.01f) * Matrix.CreateRotationY(-Rotation) * Matrix.CreateWorld(PositionV3, Vector3.Forward, Vector3.Up);
                 }
                 // The bounds follow PositionV3 even when the arrow is idle, so a stale position
                 // keeps the old sphere.
@@ -1729,7 +1729,7 @@ namespace CustomAvatarAnimationSample
                 HitGround.Play();
                 // The 3D matrix is stored together with the 2D spot, and the translation is
                 // recomputed from the spot at draw time.
-                ArrowsInGround.Add(Player1Arrow.Word);
+                ArrowsInGround.Add(Player1Arrow.World);
                 ArrowsInGroundv2.Add(Player1Arrow.Position);
             }
             else
@@ -2029,7 +2029,7 @@ namespace CustomAvatarAnimationSample
                 foreach (BasicEffect effect in mesh.Effects)
                 {
                     effect.EnableDefaultLighting();
-                    effect.World = Player1Arrow.Word;
+                    effect.World = Player1Arrow.World;
                     effect.View = view;
                     effect.Projection = projection;
                 }
